@@ -68,11 +68,18 @@ namespace MicroViewer
             _nikonEnumSensitivity = null;
             _nikonEnumShutterSpeed = null;
             _nikonEnumWBMode = null;
-            // The device is cleared first, so the StopLiveView below only resets the flag and the
-            // timer.
-            _device = null;
-
+            // Live view is turned off while the device is still known, and its events go back
+            // to nobody, so that a new handler for the same device gets each event once.
             StopLiveView();
+            if (_device != null)
+            {
+                _device.CapabilityValueChanged -= _parentForm.Nikon_CapabilityValueChanged;
+                _device.ImageReady -= _parentForm.Nikon_ImageReady;
+                _device.CaptureComplete -= _parentForm.Nikon_CaptureComplete;
+                _device.VideoFragmentReady -= _parentForm.Nikon_VideoFragmentReady;
+                _device.VideoRecordingInterrupted -= _parentForm.Nikon_VideoRecordingInterrupted;
+            }
+            _device = null;
         }
 
         public void StartVideoRecording()
@@ -347,6 +354,10 @@ namespace MicroViewer
         }
 
         public void SetFocus(uint driveLensDir)
+        {
+        }
+
+        public void StartFilming(string path)
         {
         }
 

@@ -80,10 +80,8 @@ namespace MicroViewer
                     this.Timestamp = image.Timestamp;
                     this.Calibration = image.Calibration;
                     this.Annotations = image.Annotations;
-                    // These two fields are not serialized, so the deserialized object holds their
-                    // defaults here, replacing the values derived from the path above.
-                    this._imageCount = image._imageCount;
-                    this.ProjectName = image.ProjectName;
+                    // The image number and the project name are not serialized, so they keep the
+                    // values derived from the path above.
                 }
                 catch (Exception) {/* ignored */}
             }

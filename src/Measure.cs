@@ -56,9 +56,8 @@ namespace MicroViewer
             Double pixelSize;
             double.TryParse(configCalibration.PixelSize, out pixelSize);
 
-            // The area is scaled by the pixel size once, not squared, though the unit is shown
-            // squared.
-            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize, configCalibration.Unit);
+            // An area in pixels² is scaled by the pixel size squared.
+            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize * pixelSize, configCalibration.Unit);
         }
     }
 
@@ -72,7 +71,7 @@ namespace MicroViewer
             Double pixelSize;
             double.TryParse(configCalibration.PixelSize, out pixelSize);
 
-            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize, configCalibration.Unit);
+            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize * pixelSize, configCalibration.Unit);
         }
     }
 
@@ -111,7 +110,7 @@ namespace MicroViewer
             Double pixelSize;
             double.TryParse(configCalibration.PixelSize, out pixelSize);
 
-            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize, configCalibration.Unit);
+            return String.Format("{0:F0} {1}²", this.MeasuredValue * pixelSize * pixelSize, configCalibration.Unit);
         }
     }
 }

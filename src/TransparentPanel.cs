@@ -19,12 +19,16 @@ namespace MicroViewer
         internal String Unit { get; set; } = null;
 
         /// <summary>
-        /// Only TickHandler invalidates; the timer is never started or wired here.
+        /// Repaints the bars twice a second through TickHandler, so they stay drawn over a
+        /// changing picture such as live view.
         /// </summary>
         private Timer Wriggler = new Timer();
 
         public TransparentPanel()
         { 
+            Wriggler.Interval = 500;
+            Wriggler.Tick += TickHandler;
+            Wriggler.Start();
         }
 
         protected override CreateParams CreateParams
@@ -52,8 +56,8 @@ namespace MicroViewer
         }
 
         /// <summary>
-        /// Scale bars are drawn in the background pass; base painting runs only when no bar was
-        /// drawn, so a shown bar is never covered.
+        /// Scale bars are drawn in the background pass, after the base painting, so a shown bar
+        /// is never covered; with a transparent BackColor the base painting shows the parent.
         /// </summary>
         protected override void OnPaintBackground(PaintEventArgs e)
         {
@@ -64,11 +68,8 @@ namespace MicroViewer
                 return;
             }
 
-            bool b = DrawScalers(e);
-            if (!b)
-            {
-                base.OnPaintBackground(e);
-            }
+            base.OnPaintBackground(e);
+            DrawScalers(e);
         }
 
         /// <summary>
@@ -83,8 +84,7 @@ namespace MicroViewer
             InvalidateEx();
         }
         /// <summary>
-        /// Returns true when at least one bar was drawn. A zero LengthPixels draws nothing, so the
-        /// caller falls back to default background painting.
+        /// Returns true when at least one bar was drawn. A zero LengthPixels draws nothing.
         /// </summary>
         private bool DrawScalers(PaintEventArgs e)
         {

@@ -72,24 +72,24 @@ namespace MicroViewer
         }
 
         /// <summary>
-        /// Width and height are signed, so result sign follows point order; multiplying full
-        /// extents by pi gives four times the ellipse area inscribed in that box.
+        /// Area of the ellipse inscribed in the box with corners pt1 and pt2, positive whichever
+        /// corner comes first: pi times the two half extents.
         /// </summary>
         public static double CircleArea(PointF pt1, PointF pt2)
         {
-	        double Width = pt1.X - pt2.X;
-	        double Height = pt1.Y - pt2.Y;
+	        double Width = Math.Abs(pt1.X - pt2.X);
+	        double Height = Math.Abs(pt1.Y - pt2.Y);
 
-            return Math.PI * Width * Height;
+            return Math.PI * Width * Height / 4.0;
         }
 
         /// <summary>
-        /// Signed; swapped corners on one axis make it negative.
+        /// Positive whichever corner comes first.
         /// </summary>
         public static double RectArea(PointF pt1, PointF pt2)
         {
-	        double Width = pt1.X - pt2.X;
-	        double Height = pt1.Y - pt2.Y;
+	        double Width = Math.Abs(pt1.X - pt2.X);
+	        double Height = Math.Abs(pt1.Y - pt2.Y);
 
 	        return Width * Height;
         }
