@@ -133,8 +133,13 @@ namespace MicroViewer
             });
         }
 
+        /// <summary>
+        /// Work that arrives after the window is gone is dropped.
+        /// </summary>
         void OnUiThread(Action action)
         {
+            if (IsDisposed)
+                return;
             if (InvokeRequired)
                 BeginInvoke(action);
             else
