@@ -61,8 +61,9 @@ namespace MicroViewer
         public Form1()
         {
             InitializeComponent();
-            SetProperties(configSystem, ReadKeyValues(Path.Combine(AppDirectory, "MicroViewer.ini")));
-            SetProperties(configMeasure, ReadKeyValues(Path.Combine(AppDirectory, "MicroViewer.ini")));
+            Dictionary<string, string> settings = ReadKeyValues(Path.Combine(AppDirectory, "MicroViewer.ini"));
+            SetProperties(configSystem, settings);
+            SetProperties(configMeasure, settings);
             Text = "MicroViewer " + configSystem.Version;
             projectPath = Path.Combine(AppDirectory, configSystem.ProjectPath);
             scalerV.MainForm = scalerH.MainForm = this;
@@ -549,13 +550,22 @@ namespace MicroViewer
             old?.Dispose();
         }
 
-        private void openPictureToolStripMenuItem_Click(object sender, EventArgs e)
+        /// <summary>
+        /// The picture file the user chooses; null when cancelled.
+        /// </summary>
+        string ChoosePicture()
         {
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Pictures|*.jpg;*.jpeg;*.png;*.bmp;*.tif;*.tiff|All files|*.*" })
             {
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                    OpenPicture(dialog.FileName);
+                return dialog.ShowDialog(this) == DialogResult.OK ? dialog.FileName : null;
             }
+        }
+
+        private void openPictureToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string path = ChoosePicture();
+            if (path != null)
+                OpenPicture(path);
         }
 
         /// <summary>
@@ -628,6 +638,7 @@ namespace MicroViewer
             string name = imageData.ImageWithMarkupName;
             while (File.Exists(Path.Combine(projectPath, name + ".png")))
                 name = ImageData.NextImageWithMarkupName(name);
+            string path = Path.Combine(projectPath, name + ".png");
             using (Bitmap bitmap = new Bitmap(pictureBox.Image))
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
@@ -642,18 +653,16 @@ namespace MicroViewer
                         g.ResetTransform();
                     }
                 }
-                bitmap.Save(Path.Combine(projectPath, name + ".png"), ImageFormat.Png);
+                bitmap.Save(path, ImageFormat.Png);
             }
-            AddHistory("Saved: " + Path.Combine(projectPath, name + ".png"), false);
+            AddHistory("Saved: " + path, false);
         }
 
         private void blendToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Pictures|*.jpg;*.jpeg;*.png;*.bmp;*.tif;*.tiff|All files|*.*" })
-            {
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                    BlendWith(dialog.FileName);
-            }
+            string path = ChoosePicture();
+            if (path != null)
+                BlendWith(path);
         }
 
         /// <summary>
