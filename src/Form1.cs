@@ -649,6 +649,7 @@ namespace MicroViewer
                         if (!scaler.Visible)
                             continue;
                         g.TranslateTransform(scaler.Left, scaler.Top);
+                        g.SetClip(scaler.ClientRectangle);
                         InvokePaintBackground(scaler, new PaintEventArgs(g, scaler.ClientRectangle));
                         g.ResetTransform();
                     }

@@ -63,17 +63,22 @@ namespace MicroViewer.Tests
                 Assert.Equal("No picture to save", w.History.Last());
 
                 w.Form.OpenPicture(MakePicture(Path.Combine(w.Folder, "sampleA"), "0003.jpg", 320, 240, Color.Black));
-                w.Form.AddAnnotation(new Point(10, 10), "WWWWWWWW");
+                w.Form.AddAnnotation(new Point(150, 150), "WWWWWWWW");
                 w.Form.SaveWithMarkup();
+                w.Form.RegisterCalibration("x10", 200, 100, "um");
                 w.Form.SaveWithMarkup();
                 Assert.Equal(new[] { "0003.jpg", "0003.json", "Imm_0003.png", "Imm_0004.png" }, Directory.GetFiles(w.Form.projectPath).Select(Path.GetFileName).OrderBy(n => n));
                 using (Bitmap saved = new Bitmap(Path.Combine(w.Form.projectPath, "Imm_0004.png")))
                 {
                     // The annotation is drawn in, in the measurement colour.
                     bool drawn = false;
-                    for (int x = 10; x < 100; x++)
-                        drawn |= saved.GetPixel(x, 18).ToArgb() == Color.Yellow.ToArgb();
+                    for (int x = 150; x < 240; x++)
+                        drawn |= saved.GetPixel(x, 158).ToArgb() == Color.Yellow.ToArgb();
                     Assert.True(drawn);
+                    // So are both scale bars, each where the window shows it.
+                    TransparentPanel v = w.Form.scalerV, h = w.Form.scalerH;
+                    Assert.Contains(Enumerable.Range(v.Left, v.Width), x => saved.GetPixel(x, v.Top + 100).ToArgb() == Color.Yellow.ToArgb());
+                    Assert.Equal(Color.Yellow.ToArgb(), saved.GetPixel(h.Left + 100, h.Top + 5).ToArgb());
                 }
             }
         }
