@@ -42,8 +42,8 @@ namespace MicroViewer
         /// </summary>
         public string OpenSession()
         {
-            // A new session starts from the camera card as the save target. The next live view or
-            // photo then switches it to the host once.
+            // A new session starts from the camera card as the save target. The next live view,
+            // photo or film then switches it to the host once.
             _cameraSaveMode = EDSDK.EdsSaveTo.Camera;
             List<Camera> cameraList = sdkHandler.GetCameraList();
 
@@ -258,6 +258,7 @@ namespace MicroViewer
             // Video is recorded to the camera card. The form starts the actual recording once it
             // sees this flag.
             sdkHandler.SetSetting(EDSDK.PropID_SaveTo, (uint)EDSDK.EdsSaveTo.Camera);
+            _cameraSaveMode = EDSDK.EdsSaveTo.Camera;
 
             parentForm.StartRealVideoRecordingCanon = true;
         }
@@ -322,6 +323,7 @@ namespace MicroViewer
             if (_cameraSaveMode != EDSDK.EdsSaveTo.Host)
             {
                 _cameraSaveMode = EDSDK.EdsSaveTo.Host;
+                sdkHandler.SetSetting(EDSDK.PropID_SaveTo, (uint)EDSDK.EdsSaveTo.Host);
                 sdkHandler.SetCapacity();
             }
 

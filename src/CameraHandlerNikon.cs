@@ -148,6 +148,8 @@ namespace MicroViewer
 
         private void TimerElapsed(object sender, ElapsedEventArgs e)
         {
+            ((System.Timers.Timer)sender).Dispose();
+            if (_device == null) return;
             _device.StopBulbCapture();
         }
 
@@ -415,6 +417,7 @@ namespace MicroViewer
             comboBox.Enabled = _device.GetCapabilityInfo(capability).CanSet();
             if (capability == Nikon.eNkMAIDCapability.kNkMAIDCapability_ExposureComp)
             {
+                comboBox.Items.Clear();
                 AddNikonRange(comboBox, _nikonRangeExposureComp);
                 return;
             }
@@ -515,9 +518,10 @@ namespace MicroViewer
             }
             if (nikonEnum.ToString() == arg)
                 return;
-            nikonEnum.Index = nikonEnum.IndexOf(arg);
-            if (nikonEnum.Index != -1)
+            int index = nikonEnum.IndexOf(arg);
+            if (index != -1)
             {
+                nikonEnum.Index = index;
                 _device.SetEnum(capability, nikonEnum);
             }
         }
@@ -561,6 +565,7 @@ namespace MicroViewer
 
         public void SetUnsigned(Nikon.eNkMAIDCapability capability, uint value)
         {
+            if (_device == null) return;
             _device.SetUnsigned(capability, value); 
         }
     }

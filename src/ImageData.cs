@@ -95,9 +95,9 @@ namespace MicroViewer
         static void RemoveInvalidData(ImageData proj)
         {
             proj.UserName = proj.UserName ?? "Default User";
-            // Round-trips the timestamp through invariant text; if it does not parse back, the
-            // current time is used.
-            if (!DateTime.TryParse(proj.Timestamp.ToString(CultureInfo.InvariantCulture), out proj._timestamp))
+            // Round-trips the UTC timestamp the serializer gives through invariant text, back to
+            // local time; if it does not parse back, the current time is used.
+            if (!DateTime.TryParse(proj.Timestamp.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out proj._timestamp))
             {
                 proj.Timestamp = DateTime.Now;
             }

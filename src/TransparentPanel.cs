@@ -123,6 +123,7 @@ namespace MicroViewer
                 e.Graphics.DrawString(showLengthStr, font, brush, 0, 20, new StringFormat { FormatFlags = StringFormatFlags.DirectionVertical });
                 pen.Dispose();
                 brush.Dispose();
+                font.Dispose();
                 b = true;
             }
 
@@ -151,6 +152,9 @@ namespace MicroViewer
                     }
                 }
                 e.Graphics.DrawString(showLengthStr, font, brush, 20, y + 1);
+                pen.Dispose();
+                brush.Dispose();
+                font.Dispose();
                 b = true;
             }
 

@@ -10,6 +10,9 @@ namespace MicroViewer
 {
     class Utils
     {
+        // The smallest positive normal double.
+        const double MinNormal = 2.2250738585072014E-308;
+
         /// <summary>
         /// Compares with relative tolerance: diff divided by the sum of magnitudes, e.g. 1.0 and
         /// 1.001 give about 0.0005.
@@ -22,10 +25,10 @@ namespace MicroViewer
 
             if (a == b) { // shortcut, handles infinities
                 return true;
-            } else if (a == 0 || b == 0 || diff < double.MinValue) {
+            } else if (a == 0 || b == 0 || diff < MinNormal) {
                 // a or b is zero
                 // relative error is less meaningful here
-                return diff < (epsilon * double.MinValue);
+                return diff < (epsilon * MinNormal);
             } else { // use relative error
                 return diff / (absA + absB) < epsilon;
             }

@@ -83,6 +83,8 @@ namespace MicroViewer.Tests
                 Assert.Equal("Cloudy", device.GetEnum(eNkMAIDCapability.kNkMAIDCapability_WBMode).ToString());
                 Assert.Equal(2.0 / 3.0, device.GetRange(eNkMAIDCapability.kNkMAIDCapability_ExposureComp).Value, 6);
                 Assert.True(w.WaitFor(() => w.Form.comboBoxExposureCompensation.Items.Count == 19));
+                w.Form.cameraHandler.DisplayExposureCompensation(w.Form.comboBoxExposureCompensation);
+                Assert.Equal(19, w.Form.comboBoxExposureCompensation.Items.Count);
                 AssertPickersShow(w.Form);
 
                 w.Form.disconnectToolStripMenuItem.PerformClick();
@@ -107,9 +109,12 @@ namespace MicroViewer.Tests
 
                 w.Form.liveViewToolStripMenuItem.PerformClick();
                 Assert.True(device.LiveViewEnabled);
+                ICameraHandler nikon = w.Form.cameraHandler;
                 w.Form.disconnectToolStripMenuItem.PerformClick();
                 Assert.False(device.LiveViewEnabled);
                 Assert.False(w.Form.liveViewTimerNikon.Enabled);
+                // A closed handler does nothing.
+                nikon.SetUnsigned(eNkMAIDCapability.kNkMAIDCapability_SaveMedia, (uint)eNkMAIDSaveMedia.kNkMAIDSaveMedia_Card);
             }
         }
 

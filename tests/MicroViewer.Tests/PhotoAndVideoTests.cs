@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using EDSDKLib;
 using Xunit;
 
 namespace MicroViewer.Tests
@@ -83,7 +84,10 @@ namespace MicroViewer.Tests
             using (TestWindow w = new TestWindow())
             {
                 w.Form.connectCanonToolStripMenuItem.PerformClick();
+                w.Form.liveViewToolStripMenuItem.PerformClick();
                 AssertVideoIsRecorded(w);
+                // Photos taken after the video go to the PC again.
+                Assert.Equal((uint)EDSDK.EdsSaveTo.Host, ((CameraHandlerCanon)w.Form.cameraHandler).sdkHandler.GetSetting(EDSDK.PropID_SaveTo));
             }
         }
 

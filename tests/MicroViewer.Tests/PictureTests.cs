@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -32,6 +34,7 @@ namespace MicroViewer.Tests
                 Assert.Equal("0003", w.Form.imageData.ImageName);
                 Assert.Equal(Path.Combine(w.Folder, "sampleA"), w.Form.projectPath);
 
+                w.Form.imageData.Timestamp = new DateTime(2026, 3, 5, 10, 0, 0);
                 w.Form.AddAnnotation(new Point(10, 20), "cell");
                 w.Form.AddAnnotation(new Point(50, 60), "nucleus");
                 w.Form.AddAnnotation(new Point(90, 90), "");
@@ -42,7 +45,18 @@ namespace MicroViewer.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(picture, copy);
                 File.Copy(Path.ChangeExtension(picture, ".json"), Path.ChangeExtension(copy, ".json"));
-                w.Form.OpenPicture(copy);
+                // The metadata keeps its time on a machine that writes the day first.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                try
+                {
+                    w.Form.OpenPicture(copy);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                Assert.Equal(new DateTime(2026, 3, 5, 10, 0, 0), w.Form.imageData.Timestamp);
                 Assert.Equal("sampleB", w.Form.imageData.ProjectName);
                 Assert.Equal("0005", w.Form.imageData.ImageName);
                 Annotation annotation = w.Form.imageData.Annotations[1];
