@@ -301,7 +301,7 @@ namespace MicroViewer
         }
 
         // if the Camera card is out, no erorr will be triggered
-        public void TakePhoto(uint u)
+        public void TakePhoto(uint mSec)
         {
             if (_cameraSaveMode != EDSDK.EdsSaveTo.Host)
             {
@@ -310,7 +310,7 @@ namespace MicroViewer
                 sdkHandler.SetCapacity();
             }
 
-            sdkHandler.TakePhoto(u);
+            sdkHandler.TakePhoto(mSec);
         }
 
         public void TakePhoto()

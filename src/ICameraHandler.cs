@@ -45,7 +45,7 @@ namespace MicroViewer
         /// <summary>
         /// The Nikon handler treats the argument as the bulb exposure length in milliseconds.
         /// </summary>
-        void TakePhoto(uint u);
+        void TakePhoto(uint mSec);
         void TakePhoto();
         void StartFilming(string path);
         /// <summary>
