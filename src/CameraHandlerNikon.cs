@@ -197,14 +197,14 @@ namespace MicroViewer
             string nikonWb = "";
             switch (canonWb)
             {
-                case 0: nikonWb = "Auto"; break;
-                case 1: nikonWb = "Sunny"; break;
-                case 8: nikonWb = "Shade"; break;
-                case 2: nikonWb = "Cloudy"; break;
-                case 3: nikonWb = "Incandescent"; break;
-                case 4: nikonWb = "Fluorescent"; break;
-                case 5: nikonWb = "Flash"; break;
-                case 6: nikonWb = "Measure"; break;
+                case EDSDK.WhiteBalance_Auto: nikonWb = "Auto"; break;
+                case EDSDK.WhiteBalance_Daylight: nikonWb = "Sunny"; break;
+                case EDSDK.WhiteBalance_Shade: nikonWb = "Shade"; break;
+                case EDSDK.WhiteBalance_Cloudy: nikonWb = "Cloudy"; break;
+                case EDSDK.WhiteBalance_Tangsten: nikonWb = "Incandescent"; break;
+                case EDSDK.WhiteBalance_Fluorescent: nikonWb = "Fluorescent"; break;
+                case EDSDK.WhiteBalance_Strobe: nikonWb = "Flash"; break;
+                case EDSDK.WhiteBalance_WhitePaper: nikonWb = "Measure"; break;
                 case 9: nikonWb = "Kelvin"; break;
             }
 
