@@ -365,26 +365,22 @@ namespace MicroViewer
 
         public void DisplayISO(ComboBox comboBox)
         {
-            Nikon.eNkMAIDCapability capability = Nikon.eNkMAIDCapability.kNkMAIDCapability_Sensitivity;
-            DisplayCapability(capability, comboBox);
+            DisplayCapability(Nikon.eNkMAIDCapability.kNkMAIDCapability_Sensitivity, comboBox);
         }
 
         public void DisplayExposureCompensation(ComboBox comboBox)
         {
-            Nikon.eNkMAIDCapability capability = Nikon.eNkMAIDCapability.kNkMAIDCapability_ExposureComp;
-            DisplayCapability(capability, comboBox);
+            DisplayCapability(Nikon.eNkMAIDCapability.kNkMAIDCapability_ExposureComp, comboBox);
         }
 
         public void DisplayShutterSpeed(ComboBox comboBox)
         {
-            Nikon.eNkMAIDCapability capability = Nikon.eNkMAIDCapability.kNkMAIDCapability_ShutterSpeed;
-            DisplayCapability(capability, comboBox);
+            DisplayCapability(Nikon.eNkMAIDCapability.kNkMAIDCapability_ShutterSpeed, comboBox);
         }
 
         public void DisplayWhiteBalance(ComboBox comboBox)
         {
-            Nikon.eNkMAIDCapability capability = Nikon.eNkMAIDCapability.kNkMAIDCapability_WBMode;
-            DisplayCapability(capability, comboBox);
+            DisplayCapability(Nikon.eNkMAIDCapability.kNkMAIDCapability_WBMode, comboBox);
         }
 
         /// <summary>
