@@ -82,23 +82,23 @@ namespace MicroViewer
                             // padding; alpha at offset 3 is left unchanged.
                             for (int c = 0; c < m_Width * 4; c += 4)
                             {
-                                float b1 = (float)m_ArgbValues[m_Stride * r + c + 0] / 255.0f;
+                                float b1 = m_ArgbValues[m_Stride * r + c + 0] / 255.0f;
                                 // Indexing img2 with this image's stride relies on equal sizes
                                 // giving equal strides.
-                                float b2 = (float)img2.m_ArgbValues[m_Stride * r + c + 0] / 255.0f;
+                                float b2 = img2.m_ArgbValues[m_Stride * r + c + 0] / 255.0f;
                                 // Screen: 1 - (1 - a)(1 - b); the result never darkens, e.g. 0.5
                                 // and 0.5 give 0.75.
                                 float b = 1.0f - (1.0f - b1) * (1.0f - b2);
                                 // The cast truncates, e.g. 0.75 * 255 = 191.25 gives 191.
                                 m_ArgbValues[m_Stride * r + c + 0] = (byte)(b * 255.0f);
 
-                                float g1 = (float)m_ArgbValues[m_Stride * r + c + 1] / 255.0f;
-                                float g2 = (float)img2.m_ArgbValues[m_Stride * r + c + 1] / 255.0f;
+                                float g1 = m_ArgbValues[m_Stride * r + c + 1] / 255.0f;
+                                float g2 = img2.m_ArgbValues[m_Stride * r + c + 1] / 255.0f;
                                 float g = 1.0f - (1.0f - g1) * (1.0f - g2);
                                 m_ArgbValues[m_Stride * r + c + 1] = (byte)(g * 255.0f);
 
-                                float r1 = (float)m_ArgbValues[m_Stride * r + c + 2] / 255.0f;
-                                float r2 = (float)img2.m_ArgbValues[m_Stride * r + c + 2] / 255.0f;
+                                float r1 = m_ArgbValues[m_Stride * r + c + 2] / 255.0f;
+                                float r2 = img2.m_ArgbValues[m_Stride * r + c + 2] / 255.0f;
                                 float red = 1.0f - (1.0f - r1) * (1.0f - r2);
                                 m_ArgbValues[m_Stride * r + c + 2] = (byte)(red * 255.0f);
                             }
