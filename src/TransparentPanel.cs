@@ -22,13 +22,13 @@ namespace MicroViewer
         /// Repaints the bars twice a second through TickHandler, so they stay drawn over a
         /// changing picture such as live view.
         /// </summary>
-        private Timer Wriggler = new Timer();
+        private Timer RepaintTimer = new Timer();
 
         public TransparentPanel()
         { 
-            Wriggler.Interval = 500;
-            Wriggler.Tick += TickHandler;
-            Wriggler.Start();
+            RepaintTimer.Interval = 500;
+            RepaintTimer.Tick += TickHandler;
+            RepaintTimer.Start();
         }
 
         protected override CreateParams CreateParams
@@ -90,7 +90,7 @@ namespace MicroViewer
         {
             // Unit is added.
             string showLengthStr = LengthToShow.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + Unit;
-            bool b = false;
+            bool drawn = false;
 
             // Draw scaler if needed.
             if (HasVScaler && LengthPixels != 0) {
@@ -124,7 +124,7 @@ namespace MicroViewer
                 pen.Dispose();
                 brush.Dispose();
                 font.Dispose();
-                b = true;
+                drawn = true;
             }
 
             if (HasHScaler && LengthPixels != 0) {
@@ -155,10 +155,10 @@ namespace MicroViewer
                 pen.Dispose();
                 brush.Dispose();
                 font.Dispose();
-                b = true;
+                drawn = true;
             }
 
-            return b;
+            return drawn;
         }
     }
 }
