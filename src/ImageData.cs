@@ -92,32 +92,32 @@ namespace MicroViewer
         /// with non-positive width or height are dropped, and the rest get a font name and a
         /// minimum size of 4.
         /// </summary>
-        static void RemoveInvalidData(ImageData proj)
+        static void RemoveInvalidData(ImageData imageData)
         {
-            proj.UserName = proj.UserName ?? "Default User";
+            imageData.UserName = imageData.UserName ?? "Default User";
             // Round-trips the UTC timestamp the serializer gives through invariant text, back to
             // local time; if it does not parse back, the current time is used.
-            if (!DateTime.TryParse(proj.Timestamp.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out proj._timestamp))
+            if (!DateTime.TryParse(imageData.Timestamp.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out imageData._timestamp))
             {
-                proj.Timestamp = DateTime.Now;
+                imageData.Timestamp = DateTime.Now;
             }
-            proj.Calibration = proj.Calibration ?? "";
+            imageData.Calibration = imageData.Calibration ?? "";
             // Iterates backwards so RemoveAt does not shift the entries still to be visited.
-            for (int i = proj.Annotations.Count - 1; i >= 0; i--)
+            for (int i = imageData.Annotations.Count - 1; i >= 0; i--)
             {
-                if (proj.Annotations[i] == null || proj.Annotations[i].Size.Width <= 0 || proj.Annotations[i].Size.Height <= 0)
+                if (imageData.Annotations[i] == null || imageData.Annotations[i].Size.Width <= 0 || imageData.Annotations[i].Size.Height <= 0)
                 {
-                    proj.Annotations.RemoveAt(i);
+                    imageData.Annotations.RemoveAt(i);
                 }
                 else
                 {
-                    if (String.IsNullOrEmpty(proj.Annotations[i].FontName))
+                    if (String.IsNullOrEmpty(imageData.Annotations[i].FontName))
                     {
-                        proj.Annotations[i].FontName = "Tahoma";
+                        imageData.Annotations[i].FontName = "Tahoma";
                     }
-                    if (proj.Annotations[i].FontSize < 4.0f)
+                    if (imageData.Annotations[i].FontSize < 4.0f)
                     {
-                        proj.Annotations[i].FontSize = 4.0f;
+                        imageData.Annotations[i].FontSize = 4.0f;
                     }
                 }
             }
